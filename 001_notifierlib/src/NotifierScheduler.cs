@@ -114,7 +114,7 @@ namespace notifierlib
 
                 OfferRegistryOperations offerDetails = OfferRegistryOperations.GetOfferDetails(offerName);
                 if (offerDetails == null)
-                    offerDetails = new OfferRegistryOperations();
+                    offerDetails = new OfferRegistryOperations() { OfferName = offerName };
 
                 offerDetails.MaxNoOfImpressions = dateConfig.MaxNoOfImpressions;
                 offerDetails.MaxNoOfImpressionsInDay = dateConfig.MaxNoOfImpressionsInDay;
