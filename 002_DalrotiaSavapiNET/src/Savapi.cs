@@ -458,6 +458,7 @@ namespace Dalrotia.SavapiNET
       // The lookup runs without the mutex and expects an entry for this handle; if none is found,
       // val is null and Dispose throws.
       OnAccessPtrScanners val = onAccessPtrScanners.Find(val1 => val1.savapi_fd == savapi_fd);
+      OnAccessScannerUninitCallback.SafeInvoke(null, new OnAccessInstanceEventArgs(ref savapi_fd) { scanner = val.scanner });
       val.scanner.Dispose();
       return 0;
     }
@@ -570,11 +571,12 @@ namespace Dalrotia.SavapiNET
       {
         if (oaInitialized)
         {
-          // The mutex is disposed before the native on-access shutdown; oaInitialized is left true
-          // here.
+          // The mutex is disposed before the native on-access shutdown.
           onAccessPtrScannersMutex.Dispose();
 
           retStatus = NativeMethods.SAVAPI_OA_uninitialize();
+          if (retStatus == Status.Success)
+            oaInitialized = false;
         }
       }
       catch (Exception)
