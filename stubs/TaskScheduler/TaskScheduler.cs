@@ -102,15 +102,14 @@ namespace Microsoft.Win32.TaskScheduler
     }
   }
 
+  /// <summary>
+  /// Nothing reads the actions back, so none are kept.
+  /// </summary>
   public class ActionCollection
   {
-    private readonly List<ExecAction> actions = new List<ExecAction>();
-
     public ExecAction Add(string path, string arguments = null, string workingDirectory = null)
     {
-      ExecAction action = new ExecAction(path, arguments, workingDirectory);
-      actions.Add(action);
-      return action;
+      return new ExecAction(path, arguments, workingDirectory);
     }
   }
 
