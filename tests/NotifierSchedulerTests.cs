@@ -13,6 +13,8 @@ public class NotifierSchedulerTests
 {
   private readonly NotifierScheduler scheduler = new NotifierScheduler();
   private static readonly DateTime TomorrowAtNine = DateTime.Today.AddDays(1).AddHours(9);
+  // Every 30 minutes from 09:00 until the day ends.
+  private static readonly DateTime[] TomorrowsRunTimes = Enumerable.Range(0, 30).Select(i => TomorrowAtNine.AddMinutes(30 * i)).ToArray();
 
   private static string NewOffer()
   {
@@ -67,7 +69,7 @@ public class NotifierSchedulerTests
     Assert.IsType<DailyTrigger>(TaskTrigger(daily));
     Assert.Null(TaskTrigger(expired));
     foreach (string offer in new[] { first, second, daily })
-      Assert.Equal(new[] { TomorrowAtNine }, OfferRegistryOperations.GetOfferDetails(offer).NextRunTime);
+      Assert.Equal(TomorrowsRunTimes, OfferRegistryOperations.GetOfferDetails(offer).NextRunTime);
     OfferRegistryOperations expiredDetails = OfferRegistryOperations.GetOfferDetails(expired);
     Assert.Equal(3, expiredDetails.MaxNoOfImpressions);
     Assert.Equal(1, expiredDetails.MaxNoOfImpressionsInDay);
@@ -129,27 +131,27 @@ public class NotifierSchedulerTests
 
     OfferRegistryOperations details = OfferRegistryOperations.GetOfferDetails(offer);
     Assert.Equal(8, details.MaxNoOfImpressions);
-    Assert.Equal(new[] { TomorrowAtNine }, details.NextRunTime);
+    Assert.Equal(TomorrowsRunTimes, details.NextRunTime);
     using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\" + cResourceManager.LoadString("PRODUCTNAME") + @"\" + offer))
       Assert.Equal(5, key.GetValue(NotifierTags.TotalImpressionsShown));
   }
 
   [Fact]
-  public void AddNextRunTimeInRegistry_MovesPastAndUnparsableStartsToNow()
+  public void AddNextRunTimeInRegistry_MovesOnlyPastAndUnparsableStartsToNow()
   {
-    string past = NewOffer(), unparsable = NewOffer();
+    string past = NewOffer(), unparsable = NewOffer(), later = NewOffer();
     DateConfig unparsableConfig = Config(TomorrowAtNine, 7, AppNotificationEventSource.Daily);
     unparsableConfig.StartDateTime = "soon";
     DateTime before = DateTime.Now.AddSeconds(-1);
+    DateTime soon = before.AddMinutes(2).AddTicks(-(before.Ticks % TimeSpan.TicksPerSecond));
 
     scheduler.AddNextRunTimeInRegistry(Config(DateTime.Now.AddDays(-3), 0, AppNotificationEventSource.Daily), past);
     scheduler.AddNextRunTimeInRegistry(unparsableConfig, unparsable);
+    scheduler.AddNextRunTimeInRegistry(Config(soon, 0, AppNotificationEventSource.Daily), later);
 
     foreach (string offer in new[] { past, unparsable })
-    {
-      DateTime runTime = Assert.Single(OfferRegistryOperations.GetOfferDetails(offer).NextRunTime);
-      Assert.InRange(runTime, before, DateTime.Now);
-    }
+      Assert.InRange(OfferRegistryOperations.GetOfferDetails(offer).NextRunTime[0], before, DateTime.Now);
+    Assert.Equal(soon, OfferRegistryOperations.GetOfferDetails(later).NextRunTime[0]);
   }
 
   [Fact]

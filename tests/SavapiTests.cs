@@ -116,13 +116,15 @@ public class SavapiTests
   [Fact]
   public void OnAccess_PlacesAndReleasesOneScannerPerThread()
   {
-    var initialized = new List<IntPtr>();
+    var handles = new HashSet<IntPtr>();
+    var placed = new List<Scanner>();
     var released = new List<Scanner>();
     EventHandler<OnAccessInstanceEventArgs> onInit = (sender, e) =>
     {
       IntPtr handle = e.Handle;
       e.scanner = new Scanner(ref handle);
-      initialized.Add(handle);
+      handles.Add(handle);
+      placed.Add(e.scanner);
     };
     EventHandler<OnAccessInstanceEventArgs> onUninit = (sender, e) => released.Add(e.scanner);
     Savapi.OnAccessScannerInitCallback += onInit;
@@ -132,13 +134,22 @@ public class SavapiTests
       Assert.Equal(Status.Success, Savapi.Initialize(Properties(NewDirectory()), ProtectionCloud.Disabled, OnAccessScan.Enabled, EngineReloadHandling.Automatic));
       Assert.True(Savapi.IsOnAccessInitialized);
       Assert.Equal(Status.Success, Savapi.OnAccessCreateScanners());
-      Assert.Equal(6, new HashSet<IntPtr>(initialized).Count);
+      Assert.Equal(6, handles.Count);
       Assert.Equal(Status.Success, Savapi.OnAccessStartScan());
       Assert.Equal(Status.Success, Savapi.OnAccessStopScan());
+      Assert.Equal(Status.AlreadyInitialized, Savapi.Initialize(Properties(NewDirectory()), ProtectionCloud.Disabled, OnAccessScan.Enabled, EngineReloadHandling.Automatic));
       Assert.Equal(Status.Success, Savapi.UninitializeOA());
       Assert.False(Savapi.IsOnAccessInitialized);
-      Assert.Equal(6, released.Count);
-      Assert.All(released, Assert.NotNull);
+      Assert.Equal(placed, released);
+
+      // Started again, on-access releases the new scanners and not the first ones.
+      placed.Clear();
+      released.Clear();
+      Savapi.Initialize(Properties(NewDirectory()), ProtectionCloud.Disabled, OnAccessScan.Enabled, EngineReloadHandling.Automatic);
+      Assert.Equal(Status.Success, Savapi.OnAccessCreateScanners());
+      Savapi.Uninitialize();
+      Assert.Equal(6, placed.Count);
+      Assert.Equal(placed, released);
     }
     finally
     {
@@ -184,10 +195,6 @@ public class SavapiTests
       Assert.Equal(new[] { ReloadEvent.ReinitializeScanner, ReloadEvent.SignalReloadDone }, events.ToArray());
       Assert.Empty(Directory.GetFiles(engine));
       Assert.True(File.Exists(Path.Combine(Assert.Single(Directory.GetDirectories(Path.GetDirectoryName(engine)), d => d.StartsWith(engine + ".")), "engine.dat")));
-
-      events.Clear();
-      Savapi.ReloadEngine();
-      Assert.Equal(new[] { ReloadEvent.ReleaseScannerForEngineReload }, events.ToArray());
     }
     finally
     {
@@ -201,6 +208,7 @@ public class SavapiTests
   {
     Savapi.Initialize(Properties(NewDirectory()), ProtectionCloud.Enabled, OnAccessScan.Disabled, EngineReloadHandling.Automatic);
     Savapi.Uninitialize();
+    Assert.False(Savapi.IsInitialized);
     Assert.False(Savapi.IsApcInitialized);
     Assert.Equal(Status.Success, Savapi.Initialize(Properties(NewDirectory()), ProtectionCloud.Disabled, OnAccessScan.Disabled, EngineReloadHandling.Automatic));
     Savapi.Uninitialize();

@@ -130,12 +130,9 @@ namespace notifierlib
                 int repeatFrequencyInMinutes = (dateConfig.RepeatFreqency > 0) ? dateConfig.RepeatFreqency : 0;
                 DateTime startTime = GlobalFunctions.getDateTimeFromString(dateConfig.StartDateTime, cGlobalSettings.strInstallDateTimeFormat);
 
-                repeatFrequencyInMinutes = 0;
-
-                // Comparing the start date (midnight) with the current moment means any start
-                // dated today or earlier is moved to now. Unparsed starts, read as MinValue or
+                // A start already past is moved to now. Unparsed starts, read as MinValue or
                 // MaxValue, are moved to now as well.
-                if (startTime.Date == DateTime.MinValue.Date || startTime.Date == DateTime.MaxValue.Date || startTime.Date < DateTime.Now)
+                if (startTime.Date == DateTime.MinValue.Date || startTime.Date == DateTime.MaxValue.Date || startTime < DateTime.Now)
                 {
                     startTime = DateTime.Now;
                 }

@@ -266,9 +266,10 @@ namespace Dalrotia.SavapiNET
         onAccess = new OnAccess();
         falsePositiveControl = new FalsePositiveControl();
 
-        // A new list on every call drops the mapping of on-access handles to scanners from any
-        // earlier run.
-        onAccessPtrScanners = new List<OnAccessPtrScanners>();
+        // Created once, so a later call keeps the mapping of on-access handles to scanners that
+        // still run.
+        if (onAccessPtrScanners == null)
+          onAccessPtrScanners = new List<OnAccessPtrScanners>();
         EngineReloadHandling = engineReloadHandling;
 
         GlobalInitProperties inputInitProperties = new GlobalInitProperties();
@@ -346,9 +347,7 @@ namespace Dalrotia.SavapiNET
           apcData.BlackoutTimeout = 1000;
           apcRetStatus = NativeMethods.SAVAPI_APC_initialize(ref apcData);
           LoggerCallback(LoggingLevel.Info, string.Format("Initialize()->APC Initializing result::{0}", apcRetStatus), IntPtr.Zero);
-          // Set whatever the cloud init returned, so IsApcInitialized is true even when
-          // apcRetStatus reports a failure.
-          apcInitialized = true;
+          apcInitialized = apcRetStatus == Status.Success;
         }
 
         if (onAccessScan == OnAccessScan.Enabled)
@@ -376,6 +375,7 @@ namespace Dalrotia.SavapiNET
       }
       catch (Exception)
       {
+        retStatus = Status.Unknown;
       }
       return retStatus;
     }
@@ -455,9 +455,14 @@ namespace Dalrotia.SavapiNET
     /// <returns></returns>
     private static int OnAccessUninitCallback(IntPtr savapi_fd)
     {
-      // The lookup runs without the mutex and expects an entry for this handle; if none is found,
-      // val is null and Dispose throws.
+      // Native on-access threads can call this at the same time, so the lookup and removal are
+      // serialized; a handle with no entry is skipped.
+      onAccessPtrScannersMutex.WaitOne();
       OnAccessPtrScanners val = onAccessPtrScanners.Find(val1 => val1.savapi_fd == savapi_fd);
+      onAccessPtrScanners.Remove(val);
+      onAccessPtrScannersMutex.ReleaseMutex();
+      if (val == null)
+        return 0;
       OnAccessScannerUninitCallback.SafeInvoke(null, new OnAccessInstanceEventArgs(ref savapi_fd) { scanner = val.scanner });
       val.scanner.Dispose();
       return 0;
@@ -571,12 +576,13 @@ namespace Dalrotia.SavapiNET
       {
         if (oaInitialized)
         {
-          // The mutex is disposed before the native on-access shutdown.
-          onAccessPtrScannersMutex.Dispose();
-
           retStatus = NativeMethods.SAVAPI_OA_uninitialize();
+          // The mutex is disposed once the native shutdown has run the uninit callbacks.
           if (retStatus == Status.Success)
+          {
             oaInitialized = false;
+            onAccessPtrScannersMutex?.Dispose();
+          }
         }
       }
       catch (Exception)
@@ -595,13 +601,11 @@ namespace Dalrotia.SavapiNET
       Status retStatus = Status.Success;
       if (oaInitialized)
       {
-        // Disposed before the native call. If that call fails, oaInitialized stays true and a
-        // second call disposes it again.
-        onAccessPtrScannersMutex.Dispose();
         retStatus = NativeMethods.SAVAPI_OA_uninitialize();
         if (retStatus == Status.Success)
         {
           oaInitialized = false;
+          onAccessPtrScannersMutex?.Dispose();
         }
 
         LoggerCallback(LoggingLevel.Info, string.Format("LoggerCallback=>SAVAPI_OA_uninitialize :Status::{0}", retStatus),  IntPtr.Zero);
@@ -621,13 +625,14 @@ namespace Dalrotia.SavapiNET
       }
 
       retStatus = NativeMethods.SAVAPI_uninitialize();
+      if (retStatus == Status.Success)
+        globalInitProperties = null;
         LoggerCallback(LoggingLevel.Info, string.Format("LoggerCallback=>SAVAPI_uninitialize :Status::{0}", retStatus),  IntPtr.Zero);
 
       if (savapiModuleHandle != IntPtr.Zero)
       {
-        // The handle field is not reset, so a second Uninitialize would free the same handle
-        // again.
         NativeMethods.FreeLibrary(savapiModuleHandle);
+        savapiModuleHandle = IntPtr.Zero;
       }
 		LoggerCallback(LoggingLevel.Info, string.Format("LoggerCallback=>DisposeSyncStructures"),  IntPtr.Zero);
 	}
