@@ -70,15 +70,15 @@ namespace notifierlib
 
                 if (Notification.AppNotificationGroups != null && Notification.AppNotificationGroups.Count > 0)
                 {
-                    foreach (AppNotificationGroups ng in Notification.AppNotificationGroups)
+                    foreach (AppNotificationGroups notificationGroup in Notification.AppNotificationGroups)
                     {
                         // Only the first DateConfig of a group applies, and it is shared by every
                         // offer in that group.
-                        DateConfig dateConfig = ng.DateConfig.FirstOrDefault();
-                        foreach (AppNotification ua in ng.AppNotification)
+                        DateConfig dateConfig = notificationGroup.DateConfig.FirstOrDefault();
+                        foreach (AppNotification notification in notificationGroup.AppNotification)
                         {
-                            AddTaskTriggers(dateConfig, ua.OfferName);
-                            AddNextRunTimeInRegistry(dateConfig, ua.OfferName);
+                            AddTaskTriggers(dateConfig, notification.OfferName);
+                            AddNextRunTimeInRegistry(dateConfig, notification.OfferName);
                         }
 
                     }
@@ -87,12 +87,12 @@ namespace notifierlib
 
                 if (Notification.AppNotifications != null && Notification.AppNotifications.Count > 0)
                 {
-                    foreach (AppNotification npp in Notification.AppNotifications)
+                    foreach (AppNotification notification in Notification.AppNotifications)
                     {
                         // Only the first DateConfig of a standalone offer is used.
-                        DateConfig dateConfig = npp.DateConfig.FirstOrDefault();
-                        AddTaskTriggers(dateConfig, npp.OfferName);
-                        AddNextRunTimeInRegistry(dateConfig, npp.OfferName);
+                        DateConfig dateConfig = notification.DateConfig.FirstOrDefault();
+                        AddTaskTriggers(dateConfig, notification.OfferName);
+                        AddNextRunTimeInRegistry(dateConfig, notification.OfferName);
                     }
 
                 }
@@ -125,7 +125,6 @@ namespace notifierlib
                 // Clearing first keeps repeated scheduling calls from piling up duplicate run
                 // times.
                 offerDetails.NextRunTime.Clear();
-                bool IsTaskExpire = true;
                 int delayInMinutes = 0;
                 int repeatFrequencyInMinutes = (dateConfig.RepeatFreqency > 0) ? dateConfig.RepeatFreqency : 0;
                 DateTime startTime = GlobalFunctions.getDateTimeFromString(dateConfig.StartDateTime, cGlobalSettings.strInstallDateTimeFormat);
@@ -140,8 +139,7 @@ namespace notifierlib
                 startTime = startTime.Add(new TimeSpan(0, delayInMinutes, 0));
                 // An expired offer keeps no run times, but its impression limits are still
                 // written.
-                IsTaskExpire = GlobalFunctions.IsTaskExpire(dateConfig.StartDateTime, dateConfig.EndDayRange);
-                if (IsTaskExpire == false)
+                if (GlobalFunctions.IsTaskExpire(dateConfig.StartDateTime, dateConfig.EndDayRange) == false)
                 {
                     offerDetails.NextRunTime.Add(startTime);
 
@@ -159,7 +157,7 @@ namespace notifierlib
 
                 // Drops run times more than maxTimeDifference minutes in the past. With a limit of
                 // 1 and a current time of 10:00, 09:58 is dropped and 09:59:30 is kept.
-                offerDetails.NextRunTime.RemoveAll(dt => ((dt.Subtract(DateTime.Now).TotalMinutes < 0 - maxTimeDifference)));
+                offerDetails.NextRunTime.RemoveAll(dt => dt.Subtract(DateTime.Now).TotalMinutes < -maxTimeDifference);
 
                 OfferRegistryOperations.UpdateOfferRegistry(offerDetails);
             }
@@ -207,14 +205,12 @@ namespace notifierlib
                         StartBoundary = DateTime.Now;
                     else
                         StartBoundary = startTime;
-                    delayInMinutes = 0;
                     // All offers share the task name product name + NotifierTaskSuffix, and the
                     // offer name is passed separately.
                     GlobalFunctions.CreateTaskOnLogon(false, cResourceManager.LoadString("PRODUCTNAME") + NotifierTaskSuffix, OfferName, System.Windows.Forms.Application.ExecutablePath, "", delayInMinutes, StartBoundary, EndBoundary);
                 }
                 else if (dateConfig.EventSource.Any(x => x == (int)AppNotificationEventSource.RepeatFrequency))
                 {
-                    delayInMinutes = 0;
                     // A start on an earlier day keeps its time of day but moves to today, so a
                     // start of 09:30 on a past day becomes 09:30 today, even if that time has
                     // already passed. An unparsed start (MinValue) gives midnight today.
@@ -228,7 +224,6 @@ namespace notifierlib
                 }
                 else if (dateConfig.EventSource.Any(x => x == (int)AppNotificationEventSource.Daily))
                 {
-                    delayInMinutes = 0;
                     // Uses the same start rule as the repeating branch: a past start keeps its
                     // time of day and moves to today.
                     if (startTime.Date == DateTime.MaxValue.Date || startTime.Date == DateTime.MinValue.Date || startTime.Date < StartBoundary.Date)
