@@ -44,7 +44,7 @@ namespace Dalrotia.SavapiNET
     /// Built by plain string concatenation, so the default value is the base directory followed by
     /// a backslash and "Savapi".
     /// </summary>
-    private static string savapiSdkBinPath = AppDomain.CurrentDomain.BaseDirectory + $@"\Savapi";
+    private static string savapiSdkBinPath = AppDomain.CurrentDomain.BaseDirectory + @"\Savapi";
     private static IntPtr savapiModuleHandle = IntPtr.Zero;
     /// <summary>
     /// Global On Access settings
@@ -128,7 +128,7 @@ namespace Dalrotia.SavapiNET
     }
 
     /// <summary>
-    /// Gets the getInitialized status
+    /// Gets the initialized status
     /// </summary>
     public static bool IsInitialized
     {
@@ -261,7 +261,7 @@ namespace Dalrotia.SavapiNET
       {
           // Goes to managed subscribers only; the native library is not yet initialized at this
           // point.
-          LoggerCallback(LoggingLevel.Info, string.Format("Initialize process started"), IntPtr.Zero);
+          LoggerCallback(LoggingLevel.Info, "Initialize process started", IntPtr.Zero);
 
         onAccess = new OnAccess();
         falsePositiveControl = new FalsePositiveControl();
@@ -275,7 +275,7 @@ namespace Dalrotia.SavapiNET
         GlobalInitProperties inputInitProperties = new GlobalInitProperties();
         inputInitProperties.ProgramType = globalInitProps.ProductId;
         inputInitProperties.ApiMajorVersion = globalInitProps.ApiMajorVersion;
-        inputInitProperties.ApiMinorVersion = globalInitProps.ApiMinorVersion; ;
+        inputInitProperties.ApiMinorVersion = globalInitProps.ApiMinorVersion;
         inputInitProperties.EngineDirectoryPath = globalInitProps.EngineDirectoryPath;
         inputInitProperties.VdfDirectoryPath = globalInitProps.VdfsDirectoryPath;
         inputInitProperties.KeyFileName = globalInitProps.KeyFileName;
@@ -290,14 +290,14 @@ namespace Dalrotia.SavapiNET
           if (savapiModuleHandle == IntPtr.Zero)
           {
 
-			  LoggerCallback(LoggingLevel.Info, string.Format("Unable to load library"), IntPtr.Zero);
+			  LoggerCallback(LoggingLevel.Info, "Unable to load library", IntPtr.Zero);
 
               // Returns before the native initialize, so globalInitProperties and IsInitialized
               // stay unchanged.
               return Status.Unknown;
           }
         }
-          LoggerCallback(LoggingLevel.Info, string.Format("Initializing library"), IntPtr.Zero);
+          LoggerCallback(LoggingLevel.Info, "Initializing library", IntPtr.Zero);
 
         retStatus = NativeMethods.SAVAPI_initialize(ref inputInitProperties);
 
@@ -310,14 +310,14 @@ namespace Dalrotia.SavapiNET
           // Six on-access threads and no service pending time, the same values as the regular
           // on-access path below.
           onAccessInitData.threadsNumber = 6;
-          LoggerCallback(LoggingLevel.Info, string.Format("Initializing On access"), IntPtr.Zero);
+          LoggerCallback(LoggingLevel.Info, "Initializing On access", IntPtr.Zero);
           onAccessRetStatus = NativeMethods.SAVAPI_OA_initialize(ref onAccessInitData);
           switch (onAccessRetStatus)
           {
             case Status.Success:
             case Status.AlreadyInitialized:
 
-              LoggerCallback(LoggingLevel.Info, string.Format("Initialize()->OA Initialize Successfully"),  IntPtr.Zero);
+              LoggerCallback(LoggingLevel.Info, "Initialize()->OA Initialize Successfully",  IntPtr.Zero);
               oaInitialized = true;
               break;
             default:
@@ -329,7 +329,7 @@ namespace Dalrotia.SavapiNET
         }
         if (retStatus != Status.Success)
         {
-          LoggerCallback(LoggingLevel.Info, string.Format("Initialize()->Unable to Initializing Library"),  IntPtr.Zero);
+          LoggerCallback(LoggingLevel.Info, "Initialize()->Unable to Initializing Library",  IntPtr.Zero);
           // Any status other than Success returns before cloud setup and before
           // globalInitProperties is stored.
           return retStatus;
@@ -337,7 +337,7 @@ namespace Dalrotia.SavapiNET
 
         if (protectionCloud == ProtectionCloud.Enabled)
         {
-          LoggerCallback(LoggingLevel.Info, string.Format("Initialize()->Initializing APC Library"), IntPtr.Zero);
+          LoggerCallback(LoggingLevel.Info, "Initialize()->Initializing APC Library", IntPtr.Zero);
           ApcInitData apcData = new ApcInitData();
           apcData.ScanMode = ApcScanMode.ModeFull;
           apcData.LibraryPath = savapiSdkBinPath;
@@ -355,7 +355,7 @@ namespace Dalrotia.SavapiNET
           OnAccessInitData onAccessInitData = new OnAccessInitData();
           onAccessInitData.scmPendingTime = 0;
           onAccessInitData.threadsNumber = 6;
-          LoggerCallback(LoggingLevel.Info, string.Format("Initialize()->Initializing OA"), IntPtr.Zero);
+          LoggerCallback(LoggingLevel.Info, "Initialize()->Initializing OA", IntPtr.Zero);
           onAccessRetStatus = NativeMethods.SAVAPI_OA_initialize(ref onAccessInitData);
           LoggerCallback(LoggingLevel.Info, string.Format("Initialize()->SAVAPI_OA_initialize  status::{0}", onAccessRetStatus), IntPtr.Zero);
           switch (onAccessRetStatus)
@@ -430,17 +430,17 @@ namespace Dalrotia.SavapiNET
     /// <returns></returns>
     private static int OnAccessInitCallback(IntPtr savapi_fd)
     {
-      // Subscribers to the init event are expected to place a scanner on val; that scanner is what
-      // gets stored for this handle.
-      OnAccessInstanceEventArgs val = new OnAccessInstanceEventArgs(ref savapi_fd);
+      // Subscribers to the init event are expected to place a scanner on eventArgs; that scanner is
+      // what gets stored for this handle.
+      OnAccessInstanceEventArgs eventArgs = new OnAccessInstanceEventArgs(ref savapi_fd);
 
-      OnAccessScannerInitCallback.SafeInvoke(null, val); //invoking event handler subscribed by user
+      OnAccessScannerInitCallback.SafeInvoke(null, eventArgs); //invoking event handler subscribed by user
 
       // Native on-access threads can call this at the same time, so adding to the shared list is
       // serialized.
       onAccessPtrScannersMutex.WaitOne();
 
-      onAccessPtrScanners.Add(new OnAccessPtrScanners { savapi_fd = savapi_fd, scanner = val.scanner });
+      onAccessPtrScanners.Add(new OnAccessPtrScanners { savapi_fd = savapi_fd, scanner = eventArgs.scanner });
 
 		onAccessPtrScannersMutex.ReleaseMutex();
 
@@ -458,13 +458,13 @@ namespace Dalrotia.SavapiNET
       // Native on-access threads can call this at the same time, so the lookup and removal are
       // serialized; a handle with no entry is skipped.
       onAccessPtrScannersMutex.WaitOne();
-      OnAccessPtrScanners val = onAccessPtrScanners.Find(val1 => val1.savapi_fd == savapi_fd);
-      onAccessPtrScanners.Remove(val);
+      OnAccessPtrScanners entry = onAccessPtrScanners.Find(item => item.savapi_fd == savapi_fd);
+      onAccessPtrScanners.Remove(entry);
       onAccessPtrScannersMutex.ReleaseMutex();
-      if (val == null)
+      if (entry == null)
         return 0;
-      OnAccessScannerUninitCallback.SafeInvoke(null, new OnAccessInstanceEventArgs(ref savapi_fd) { scanner = val.scanner });
-      val.scanner.Dispose();
+      OnAccessScannerUninitCallback.SafeInvoke(null, new OnAccessInstanceEventArgs(ref savapi_fd) { scanner = entry.scanner });
+      entry.scanner.Dispose();
       return 0;
     }
 
@@ -498,8 +498,7 @@ namespace Dalrotia.SavapiNET
     /// <returns></returns>
     public static Status OnAccessStopScan()
     {
-		var retStatus = Status.Success;
-		retStatus = NativeMethods.SAVAPI_OA_stop_scan();
+		var retStatus = NativeMethods.SAVAPI_OA_stop_scan();
 		LoggerCallback(LoggingLevel.Info, string.Format("Initialize()->OnAccessStopScan  status::{0}", retStatus),  IntPtr.Zero);
 
 		return retStatus;
@@ -634,7 +633,7 @@ namespace Dalrotia.SavapiNET
         NativeMethods.FreeLibrary(savapiModuleHandle);
         savapiModuleHandle = IntPtr.Zero;
       }
-		LoggerCallback(LoggingLevel.Info, string.Format("LoggerCallback=>DisposeSyncStructures"),  IntPtr.Zero);
+		LoggerCallback(LoggingLevel.Info, "LoggerCallback=>DisposeSyncStructures",  IntPtr.Zero);
 	}
 
     /// <summary>
