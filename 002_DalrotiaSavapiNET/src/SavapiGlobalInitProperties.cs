@@ -26,7 +26,7 @@ namespace Dalrotia.SavapiNET
         /// </summary>
         private string engineDirectoryPath = Savapi.SavapiSdkBinPath;
         private string vdfsDirectoryPath = Savapi.SavapiSdkBinPath;
-        private string avllDirectoryPath = Savapi.SavapiSdkBinPath;
+        private string avDllDirectoryPath = Savapi.SavapiSdkBinPath;
 
         /// <summary>
         /// The key file defaults to HBEDV.KEY inside the bin folder as it is at construction time.
@@ -116,17 +116,17 @@ namespace Dalrotia.SavapiNET
 
 
         /// <summary>
-        /// AV LLD's directory Path
+        /// AV DLL's directory Path
         /// </summary>
         public string AvDllDirectoryPath
         {
             get
             {
-                return avllDirectoryPath;
+                return avDllDirectoryPath;
             }
             set
             {
-                avllDirectoryPath = value;
+                avDllDirectoryPath = value;
             }
         }
 
